@@ -1,0 +1,14 @@
+using RimWorld;
+using Verse;
+using UnityEngine;
+
+namespace BouquetOfLove
+{
+    [DefOf]
+    public class BoL_DefOf
+    {
+        public static JobDef BoL_Jobs_UseBigBouquet;
+        public static JobDef BoL_Jobs_UseSmallBouquet;
+        public static JobDef BoL_Jobs_UseFlower;
+    }
+}
