@@ -161,9 +161,9 @@ public class BouquetOfLoveTests
     public void TheItemsJobAddsItsBonusToBothChances()
     {
         Pawn initiator = Spawn(0), recipient = Spawn(1);
-        foreach ((string job, float bonus) in new[] { ("BoL_Jobs_UseFlower", 0f), ("BoL_Jobs_UseSmallBouquet", 0.07f), ("BoL_Jobs_UseBigBouquet", 0.15f), ("Wait", 0f) })
+        foreach ((string job, float bonus) in new[] { ("BoL_Jobs_UseFlower", 0f), ("BoL_Jobs_UseSmallBouquet", 0.07f), ("BoL_Jobs_UseBigBouquet", 0.15f), ("Wait", 0f), (null, 0f) })
         {
-            initiator.jobs.curJob = new Job(DefDatabase<JobDef>.GetNamed(job));
+            initiator.jobs.curJob = job == null ? null : new Job(DefDatabase<JobDef>.GetNamed(job));
             Assert.Equal(InteractionWorker_RomanceAttempt.BaseSuccessChance + bonus, InteractionWorker_RomanceAttempt.SuccessChance(initiator, recipient), 5);
             Assert.Equal(Math.Min(1f, InteractionWorker_MarriageProposal.BaseAcceptanceChance + bonus), InteractionWorker_MarriageProposal.AcceptanceChance(initiator, recipient), 5);
         }

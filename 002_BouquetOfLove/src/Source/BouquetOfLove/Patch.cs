@@ -28,6 +28,10 @@ namespace BouquetOfLove
     {
         static void Postfix(ref float __result, Pawn initiator)
         {
+            if (initiator.CurJobDef == null)
+            {
+                return;
+            }
             if (initiator.CurJobDef.defName == "BoL_Jobs_UseFlower")
             {
                 __result = Math.Min(1.0f, __result + 0.0f);
@@ -50,6 +54,10 @@ namespace BouquetOfLove
     {
         static void Postfix(ref float __result, Pawn initiator)
         {
+            if (initiator.CurJobDef == null)
+            {
+                return;
+            }
             if (initiator.CurJobDef.defName == "BoL_Jobs_UseFlower")
             {
                 __result = Math.Min(1.0f, __result + 0.0f);
