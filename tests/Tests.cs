@@ -71,10 +71,10 @@ public class BouquetOfLoveTests
         Type defOf = jobs[0].driverClass.Assembly.GetType("BouquetOfLove.BoL_DefOf");
         Assert.Equal(jobs, Items.Select(i => (JobDef)defOf.GetField(JobOf(i)).GetValue(null)));
         string Postfix(Type type, string method) => Harmony.GetPatchInfo(AccessTools.Method(type, method)).Postfixes.Single().PatchMethod.DeclaringType.FullName;
-        Assert.Equal("BouquetOfLove.Patch_SCBC_SuccessChance", Postfix(typeof(InteractionWorker_RomanceAttempt), "SuccessChance"));
-        Assert.Equal("BouquetOfLove.Patch_SCBC_AcceptanceChance", Postfix(typeof(InteractionWorker_MarriageProposal), "AcceptanceChance"));
+        Assert.Equal("BouquetOfLove.Patch_RomanceAttempt_SuccessChance", Postfix(typeof(InteractionWorker_RomanceAttempt), "SuccessChance"));
+        Assert.Equal("BouquetOfLove.Patch_MarriageProposal_AcceptanceChance", Postfix(typeof(InteractionWorker_MarriageProposal), "AcceptanceChance"));
 #if V1_0
-        Assert.Equal("BouquetOfLove.Patch_Pawn_GetGizmo", Postfix(typeof(Pawn), "GetGizmos"));
+        Assert.Equal("BouquetOfLove.Patch_Pawn_GetGizmos", Postfix(typeof(Pawn), "GetGizmos"));
 #endif
     }
 

@@ -7,7 +7,7 @@ namespace BouquetOfLove
 {
 	[HarmonyPatch(typeof(InteractionWorker_RomanceAttempt))]
 	[HarmonyPatch("SuccessChance")]
-	public class Patch_SCBC_SuccessChance
+	public class Patch_RomanceAttempt_SuccessChance
 	{
 		static void Postfix(ref float __result, Pawn initiator)
 		{
@@ -26,7 +26,7 @@ namespace BouquetOfLove
 	
 	[HarmonyPatch(typeof(InteractionWorker_MarriageProposal))]
 	[HarmonyPatch("AcceptanceChance")]
-	public class Patch_SCBC_AcceptanceChance
+	public class Patch_MarriageProposal_AcceptanceChance
 	{
 		static void Postfix(ref float __result, Pawn initiator)
 		{

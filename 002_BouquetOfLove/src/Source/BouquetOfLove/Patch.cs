@@ -24,7 +24,7 @@ namespace BouquetOfLove
     // 꽃, 부캐, 부대 고백 패치
     [HarmonyPatch(typeof(InteractionWorker_RomanceAttempt))]
     [HarmonyPatch("SuccessChance")]
-    public class Patch_SCBC_SuccessChance
+    public class Patch_RomanceAttempt_SuccessChance
     {
         static void Postfix(ref float __result, Pawn initiator)
         {
@@ -50,7 +50,7 @@ namespace BouquetOfLove
     // 꽃, 부캐, 부대 결혼 패치
     [HarmonyPatch(typeof(InteractionWorker_MarriageProposal))]
     [HarmonyPatch("AcceptanceChance")]
-    public class Patch_SCBC_AcceptanceChance
+    public class Patch_MarriageProposal_AcceptanceChance
     {
         static void Postfix(ref float __result, Pawn initiator)
         {
@@ -76,7 +76,7 @@ namespace BouquetOfLove
     // 폰의 명령 패치
     [HarmonyPatch(typeof(Pawn))]
     [HarmonyPatch("GetGizmos")]
-    public class Patch_Pawn_GetGizmo
+    public class Patch_Pawn_GetGizmos
     {
         static void Postfix(ref IEnumerable<Gizmo> __result, Pawn __instance)
         {
