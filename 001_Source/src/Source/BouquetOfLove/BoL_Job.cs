@@ -136,19 +136,19 @@ namespace BouquetOfLove
 		}
 
 		private void DrawBouquetAiming(Apparel bouquet, Vector3 drawLoc, float aimAngle, AltitudeLayer layer){
-			float num = aimAngle - 90f;
+			float angle = aimAngle - 90f;
 			Mesh mesh;
 			if (aimAngle > 20f && aimAngle < 160f){
 				mesh = MeshPool.plane10;
 			}
 			else if (aimAngle > 200f && aimAngle < 340f){
 				mesh = MeshPool.plane10Flip;
-				num -= 180f;
+				angle -= 180f;
 			}
 			else{
 				mesh = MeshPool.plane10;
 			}
-			num %= 360f;
+			angle %= 360f;
 			Graphic_StackCount graphic_StackCount = bouquet.Graphic as Graphic_StackCount;
 			Material material;
 			if (graphic_StackCount != null){
@@ -157,7 +157,7 @@ namespace BouquetOfLove
 			else{
 				material = bouquet.Graphic.MatSingle;
 			}
-			Graphics.DrawMesh(mesh, drawLoc, Quaternion.AngleAxis(num, Vector3.up), material, 2);
+			Graphics.DrawMesh(mesh, drawLoc, Quaternion.AngleAxis(angle, Vector3.up), material, 2);
 		}
 	}
 }

@@ -80,9 +80,9 @@ namespace BouquetOfLove
             {
                 initAction = delegate
                 {
-                    ((Pawn)TargetA.Thing).rotationTracker.FaceTarget(job.GetTarget(TargetIndex.B));
+                    target.rotationTracker.FaceTarget(job.GetTarget(TargetIndex.B));
                     Job waitJob = new Job(JobDefOf.Wait);
-                    ((Pawn)TargetA.Thing).jobs.TryTakeOrderedJob(waitJob);
+                    target.jobs.TryTakeOrderedJob(waitJob);
                 },
                 defaultCompleteMode = ToilCompleteMode.Delay
             };
@@ -98,7 +98,7 @@ namespace BouquetOfLove
             {
                 tickAction = delegate
                 {
-                    ((Pawn)TargetA.Thing).rotationTracker.FaceTarget(job.GetTarget(TargetIndex.B));
+                    target.rotationTracker.FaceTarget(job.GetTarget(TargetIndex.B));
                     DrawBouquet(pawn, bufApparel);
                 },
                 handlingFacing = true,
@@ -156,25 +156,25 @@ namespace BouquetOfLove
             {
                 Vector3 drawLoc = drawBouquetPos + new Vector3(0f, 0f, -0.22f);
                 drawLoc.y += 0.036734693f;
-                DrawBouquetAiming(bouquet, drawLoc, 143f, (AltitudeLayer)18);
+                DrawBouquetAiming(bouquet, drawLoc, 143f, AltitudeLayer.MetaOverlays);
             }
             else if (user.Rotation == Rot4.North)
             {
                 Vector3 drawLoc = drawBouquetPos + new Vector3(0f, 0f, -0.11f);
                 drawLoc.y += 0f;
-                DrawBouquetAiming(bouquet, drawLoc, 143f, (AltitudeLayer)13);
+                DrawBouquetAiming(bouquet, drawLoc, 143f, AltitudeLayer.MapDataOverlay);
             }
             else if (user.Rotation == Rot4.East)
             {
                 Vector3 drawLoc = drawBouquetPos + new Vector3(0.2f, 0f, -0.22f);
                 drawLoc.y += 0.036734693f;
-                DrawBouquetAiming(bouquet, drawLoc, 143f, (AltitudeLayer)18);
+                DrawBouquetAiming(bouquet, drawLoc, 143f, AltitudeLayer.MetaOverlays);
             }
             else if (user.Rotation == Rot4.West)
             {
                 Vector3 drawLoc = drawBouquetPos + new Vector3(-0.2f, 0f, -0.22f);
                 drawLoc.y += 0.036734693f;
-                DrawBouquetAiming(bouquet, drawLoc, 217f, (AltitudeLayer)18);
+                DrawBouquetAiming(bouquet, drawLoc, 217f, AltitudeLayer.MetaOverlays);
             }
             else
             {
@@ -184,7 +184,7 @@ namespace BouquetOfLove
 
         private void DrawBouquetAiming(Apparel bouquet, Vector3 drawLoc, float aimAngle, AltitudeLayer layer)
         {
-            float num = aimAngle - 90f;
+            float angle = aimAngle - 90f;
             Mesh mesh;
             if (aimAngle > 20 && aimAngle < 160)
             {
@@ -193,14 +193,14 @@ namespace BouquetOfLove
             else if (aimAngle > 200 && aimAngle < 340)
             {
                 mesh = MeshPool.plane10Flip;
-                num -= 180f;
+                angle -= 180f;
             }
             else
             {
                 mesh = MeshPool.plane10;
             }
 
-            num %= 360;
+            angle %= 360;
             Graphic_StackCount graphicStackCount = bouquet.Graphic as Graphic_StackCount;
             Material material;
             if (graphicStackCount != null)
@@ -211,7 +211,7 @@ namespace BouquetOfLove
             {
                 material = bouquet.Graphic.MatSingle;
             }
-            Graphics.DrawMesh(mesh, drawLoc, Quaternion.AngleAxis(num, Vector3.up), material, 2);
+            Graphics.DrawMesh(mesh, drawLoc, Quaternion.AngleAxis(angle, Vector3.up), material, 2);
         }
     }
 }
