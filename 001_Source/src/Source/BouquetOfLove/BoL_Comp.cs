@@ -20,8 +20,8 @@ namespace BouquetOfLove
 	        }
 			
     		Command_Target command = new Command_Target {
-    			defaultLabel = ((string)m_func.BoL_TryTranslate("BoL_DoPropose")),
-    			defaultDesc = ((string)m_func.BoL_TryTranslate("BoL_ProposeText")),
+    			defaultLabel = m_func.BoL_TryTranslate("BoL_DoPropose"),
+    			defaultDesc = m_func.BoL_TryTranslate("BoL_ProposeText"),
     			icon = ContentFinder<Texture2D>.Get(Props.texPath, true),
     			targetingParams = new TargetingParameters {
     				canTargetPawns = true,
@@ -30,7 +30,7 @@ namespace BouquetOfLove
 					mapObjectTargetsMustBeAutoAttackable = false,
 					validator = delegate(TargetInfo targ)
 					{
-						if (targ.Thing is Pawn && !(targ.Thing as Pawn).Downed && (targ.Thing as Pawn).RaceProps.Humanlike && !(targ.Thing as Pawn).RaceProps.IsMechanoid && RestUtility.Awake(targ.Thing as Pawn)) {
+						if (targ.Thing is Pawn targetPawn && !targetPawn.Downed && targetPawn.RaceProps.Humanlike && !targetPawn.RaceProps.IsMechanoid && RestUtility.Awake(targetPawn)) {
 								return true;
 						}
 						else {

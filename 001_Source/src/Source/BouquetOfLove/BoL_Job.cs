@@ -34,7 +34,7 @@ namespace BouquetOfLove
 				initAction = delegate {
 					foreach (PawnRelationDef relation in pawn.GetRelations(target)) {
 						if (relation == PawnRelationDefOf.Fiance || relation == PawnRelationDefOf.Spouse) {
-							Messages.Message(((string)m_func.BoL_TryTranslate("BoL_AlreadyMaarried")), MessageTypeDefOf.NeutralEvent, historical: false);
+							Messages.Message(m_func.BoL_TryTranslate("BoL_AlreadyMaarried"), MessageTypeDefOf.NeutralEvent, historical: false);
 							pawn.CurJob.Clear();
 							pawn.jobs.StopAll();
 						}
@@ -58,8 +58,8 @@ namespace BouquetOfLove
 			{
 				initAction = delegate {
 					target.rotationTracker.FaceTarget(job.GetTarget(TargetIndex.B));
-					Job nextJob = JobMaker.MakeJob(JobDefOf.Wait);
-					target.jobs.TryTakeOrderedJob(nextJob, JobTag.NoTag);
+					Job waitJob = JobMaker.MakeJob(JobDefOf.Wait);
+					target.jobs.TryTakeOrderedJob(waitJob, JobTag.NoTag);
 				},
 				defaultCompleteMode = ToilCompleteMode.Delay
 			};
@@ -79,27 +79,25 @@ namespace BouquetOfLove
 			yield return new Toil
 			{
 				initAction = delegate {
-					bool foundRelation = false;
+					bool isPartner = false;
 					foreach (PawnRelationDef relation in pawn.GetRelations(target)) {
 						m_debug.Print("relation : " + relation.defName);
 						if (relation == PawnRelationDefOf.Lover) {
-							Pawn_InteractionsTracker interactions = pawn.interactions;
-							interactions.TryInteractWith(target,InteractionDefOf.MarriageProposal);							
-							foundRelation = true;
+							pawn.interactions.TryInteractWith(target,InteractionDefOf.MarriageProposal);							
+							isPartner = true;
 							break;
 						}
 						else if (relation == PawnRelationDefOf.Fiance) {
-							foundRelation = true;
+							isPartner = true;
 							break;
 						}
 						else if (relation == PawnRelationDefOf.Spouse) {
-							foundRelation = true;
+							isPartner = true;
 							break;
 						}
 					}
-					if (!foundRelation) {
-						Pawn_InteractionsTracker interactions = pawn.interactions;
-						interactions.TryInteractWith(target,InteractionDefOf.RomanceAttempt);
+					if (!isPartner) {
+						pawn.interactions.TryInteractWith(target,InteractionDefOf.RomanceAttempt);
 					}
 
 					target.CurJob.Clear();
