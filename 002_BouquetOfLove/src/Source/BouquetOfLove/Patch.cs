@@ -112,8 +112,8 @@ namespace BouquetOfLove
                                 mapObjectTargetsMustBeAutoAttackable = false,
                                 validator = delegate (TargetInfo targ)
                                 {
-                                    Pawn target_pawn = targ.Thing as Pawn;
-                                    if (target_pawn != null && !target_pawn.Downed && target_pawn.RaceProps.Humanlike && !target_pawn.RaceProps.IsMechanoid && RestUtility.Awake(target_pawn))
+                                    Pawn targetPawn = targ.Thing as Pawn;
+                                    if (targetPawn != null && !targetPawn.Downed && targetPawn.RaceProps.Humanlike && !targetPawn.RaceProps.IsMechanoid && RestUtility.Awake(targetPawn))
                                     {
                                         return true;
                                     }
@@ -131,13 +131,13 @@ namespace BouquetOfLove
                                     }
                                     else if (wears.First().def.defName == "BoL_SmallBouquet")
                                     {
-                                        Job job2 = new Job(BoL_DefOf.BoL_Jobs_UseSmallBouquet, target, __instance);
-                                        __instance.jobs.TryTakeOrderedJob(job2);
+                                        Job job = new Job(BoL_DefOf.BoL_Jobs_UseSmallBouquet, target, __instance);
+                                        __instance.jobs.TryTakeOrderedJob(job);
                                     }
                                     else if (wears.First().def.defName == "BoL_BigBouquet")
                                     {
-                                        Job job3 = new Job(BoL_DefOf.BoL_Jobs_UseBigBouquet, target, __instance);
-                                        __instance.jobs.TryTakeOrderedJob(job3);
+                                        Job job = new Job(BoL_DefOf.BoL_Jobs_UseBigBouquet, target, __instance);
+                                        __instance.jobs.TryTakeOrderedJob(job);
                                     }
                                 }
                             };
