@@ -110,26 +110,26 @@ namespace BouquetOfLove
 		}
 
 		private void DrawBouquet(Pawn user, Apparel bouquet){
-			Vector3 drawLoc = user.TrueCenter();
+			Vector3 drawBouquetPos = user.TrueCenter();
 			if (user.Rotation == Rot4.South) {
-				Vector3 center = drawLoc + new Vector3(0.0f, 0.0f, -0.22f);
-				center.y += 0.036734693f;
-				DrawBouquetAiming(bouquet, center, 143f, AltitudeLayer.MetaOverlays);
+				Vector3 drawLoc = drawBouquetPos + new Vector3(0.0f, 0.0f, -0.22f);
+				drawLoc.y += 0.036734693f;
+				DrawBouquetAiming(bouquet, drawLoc, 143f, AltitudeLayer.MetaOverlays);
 			}
 			else if (user.Rotation == Rot4.North) {
-				Vector3 center = drawLoc + new Vector3(0.0f, 0.0f, -0.11f);
-				center.y += 0.0f;
-				DrawBouquetAiming(bouquet, center, 143f, AltitudeLayer.MapDataOverlay);
+				Vector3 drawLoc = drawBouquetPos + new Vector3(0.0f, 0.0f, -0.11f);
+				drawLoc.y += 0.0f;
+				DrawBouquetAiming(bouquet, drawLoc, 143f, AltitudeLayer.MapDataOverlay);
 			}
 			else if (user.Rotation == Rot4.East) {
-				Vector3 center = drawLoc + new Vector3(0.2f, 0.0f, -0.22f);
-				center.y += 0.036734693f;
-				DrawBouquetAiming(bouquet, center, 143f, AltitudeLayer.MetaOverlays);
+				Vector3 drawLoc = drawBouquetPos + new Vector3(0.2f, 0.0f, -0.22f);
+				drawLoc.y += 0.036734693f;
+				DrawBouquetAiming(bouquet, drawLoc, 143f, AltitudeLayer.MetaOverlays);
 			}
 			else if (user.Rotation == Rot4.West) {
-				Vector3 center = drawLoc + new Vector3(-0.2f, 0.0f, -0.22f);
-				center.y += 0.036734693f;
-				DrawBouquetAiming(bouquet, center, 217f, AltitudeLayer.MetaOverlays);
+				Vector3 drawLoc = drawBouquetPos + new Vector3(-0.2f, 0.0f, -0.22f);
+				drawLoc.y += 0.036734693f;
+				DrawBouquetAiming(bouquet, drawLoc, 217f, AltitudeLayer.MetaOverlays);
 			}
 		}
 
